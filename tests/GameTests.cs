@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test is a phone with nothing saved and no store; it starts the game through the host and types lines.
+// Each test is a phone with nothing saved and no store (nor a menu of an earlier test listening to it); it starts the game through the host and types lines.
 public class GameTests
 {
     readonly StringWriter screen = new StringWriter();
@@ -18,6 +18,9 @@ public class GameTests
         PlayerPrefs.DeleteAll();
         OpenIAB.store = null;
         OpenIAB.payable.Clear();
+        OpenIABEventManager.billingSupportedEvent = null;
+        OpenIABEventManager.queryInventorySucceededEvent = null;
+        OpenIABEventManager.purchaseSucceededEvent = null;
     }
 
     void Play(params string[] lines)
