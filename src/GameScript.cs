@@ -243,7 +243,7 @@ public class GameScript : MonoBehaviour
         Time.timeScale = 1;
 
         soundValue = PlayerPrefs.GetInt("Sound");
-        AudioListener.volume = (float)soundValue;
+        AudioListener.volume = soundValue;
 
 
         leftKey = GameObject.Find("Left").GetComponent<Image>();
