@@ -362,7 +362,7 @@ public class MainMenuScript : MonoBehaviour
 		
 		if(!PlayerPrefs.HasKey("Sound")){
 			soundValue = 1;
-			AudioListener.volume = 1;
+			AudioListener.volume = soundValue;
 			PlayerPrefs.SetInt("Sound", soundValue);
 			soundGO = GameObject.Find("SoundSlider").GetComponent<Slider>();
 			soundGO.value = soundValue;		
