@@ -165,19 +165,19 @@ public class Host
         menu.unlockLada = Make<Canvas>("UnlockLada", false);
         menu.rateCanvas = Make<Canvas>("RateCanvas", false);
         menu.sureString = Make<Text>("SureString");
-        menu.carButtons = menu.carsButtons = Many<Button>("Car", 0, 17);
+        menu.carButtons = menu.carsButtons = Many<Button>("Car", 0, carPrefabs.Length);
         menu.carUnlockText = menu.carButtons.Select(button => button.gameObject.AddComponent<Text>()).ToArray();
         menu.selectedCarImage = menu.carButtons.Select(button => button.gameObject.AddComponent<Image>()).ToArray();
         menu.levelButtons = Many<Button>("Level", 1, 25);
         menu.driftLevelButtons = Many<Button>("DriftLevel", 1, 10);
         menu.colorButtons = Many<Button>("Color", 0, 8);
         menu.selectedColorImage = menu.colorButtons.Select(button => button.gameObject.AddComponent<Image>()).ToArray();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < menu.colorButtons.Length; i++)
         {
             menu.colorButtons[i].interactable = i < 4;
             menu.selectedColorImage[i].enabled = i == 0;
         }
-        for (int i = 0; i < 17; i++)
+        for (int i = 0; i < menu.carButtons.Length; i++)
         {
             menu.carButtons[i].interactable = false;
             menu.carUnlockText[i].text = "Locked";
